@@ -309,7 +309,7 @@ namespace KGnLgepxBD
 
             catch (System.ServiceModel.CommunicationException fe)
             {
-                throw new COMException(fe.Message);
+                throw new COMException(fe.GetType().FullName + Message);
             }
             catch (System.TimeoutException fe)
             {
