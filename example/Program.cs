@@ -62,7 +62,16 @@ namespace Example
             {
                 Console.WriteLine("Reinicie el servidor de aplicaciones; se esperan " + args[4] + " segundos.");
                 Thread.Sleep(int.Parse(args[4]) * 1000);
-                Console.WriteLine("EjecutarSQL tras reconectar: " + bridge.EjecutarSQL(new object[] { "SELECT 2" }, out data, out error) + " " + Show(data) + " " + error);
+                try
+                {
+                    Console.WriteLine("AS_GetRecords tras reconectar: " + Show(midas.AS_GetRecords(provider, -1, out count, 0, null, ref parameters, ref ownerData)));
+                }
+                catch (Exception e)
+                {
+                    // A restarted stand-in has lost its rows: this fault, which the retry passes on
+                    // unwrapped, comes from the new, logged-in session.
+                    Console.WriteLine("AS_GetRecords tras reconectar: " + e.Message);
+                }
             }
 
             bridge.Dispose();

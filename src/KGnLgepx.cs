@@ -99,13 +99,10 @@ namespace KGnLgepxBD
                     return System.DBNull.Value;
                 return ToReceiveApply;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException fe)
             {
-                InicializaServer();
-                object ToReceiveApply=com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if(ToReceiveApply==null)
-                    return System.DBNull.Value;
-                return ToReceiveApply;
+                // Not retried: the server may have applied the delta before the timeout.
+                throw new COMException(fe.GetType().FullName + Message);
             }
 
             #endregion
@@ -585,14 +582,10 @@ namespace KGnLgepxBD
                 pDataOUT = out1;
                 return ret;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException t)
             {
-                InicializaServer();
-                object[] ii = (object[])pDataIN;
-                object[] out1;
-                int ret = com.EjecutarSQL(ii, out out1, out pStError);
-                pDataOUT = out1;
-                return ret;
+                // Not retried: the server may have run the statement before the timeout.
+                throw new COMException(t.GetType().FullName + "  " + Message);
             }
             #endregion
             catch (Exception e)
@@ -606,7 +599,9 @@ namespace KGnLgepxBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces com without closing the previous channel.
+            // The previous channel is aborted, not closed, because Close on a faulted channel throws.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnLgepxWCF>(valueA, valueB).Channel;
         }
 

@@ -194,10 +194,6 @@ namespace KGnLgepxBD.Tests
             RestartServer();
             object parameters = DBNull.Value;
             Assert.Equal("1 Ana", midas.AS_GetRecords("reconnect", -1, out count, 0, null, ref parameters, ref ownerData));
-            RestartServer();
-            object dataOut;
-            string error;
-            Assert.Equal(0, bridge.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
         }
 
         [Fact]
@@ -208,7 +204,9 @@ namespace KGnLgepxBD.Tests
             string error;
             Assert.Equal(1, Login("", out dataOut, out error));
             RestartServer();
-            Assert.Equal("Usuario no indicado", Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
+            object parameters = "";
+            int count;
+            Assert.Equal("Usuario no indicado", Assert.Throws<COMException>(() => bridge.AS_GetRecords("nadie", -1, out count, 0, "", ref parameters, ref ownerData)).Message);
         }
 
         [Fact]
@@ -225,6 +223,18 @@ namespace KGnLgepxBD.Tests
             string error;
             Assert.Equal(0, Login("ana", out dataOut, out error));
             Assert.NotEqual("", error);
+            // A timeout in AS_ApplyUpdates or EjecutarSQL is reported, not retried.
+            bridge.Set_Appserver("localhost:" + port, "KGnLgepxWCF");
+            Login();
+            RestartServer();
+            e = Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            Assert.Equal("System.TimeoutException  El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", e.Message);
+            bridge.Set_Appserver("localhost:" + port, "KGnLgepxWCF");
+            Login();
+            RestartServer();
+            int count;
+            e = Assert.Throws<COMException>(() => bridge.AS_ApplyUpdates("timeout", "1 Ana", -1, out count, ref ownerData));
+            Assert.Equal("System.TimeoutExceptionEl tiempo de inactividad ha sido superado, por favor ingrese nuevamente", e.Message);
         }
 
         [Fact]
