@@ -13,7 +13,7 @@ namespace KGnLgepxBD
     public interface IAppServerBridge
     {
 
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String server, String service);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out String p_txtError);
 

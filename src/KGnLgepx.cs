@@ -44,8 +44,8 @@ namespace KGnLgepxBD
         /// Arguments from the last Set_Appserver call, kept so InicializaServer can rebuild the
         /// channel to the same place.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_service;
         #endregion
 
         public KGnLgepx()
@@ -64,7 +64,7 @@ namespace KGnLgepxBD
             
             // Creating a new channel is required here: a channel that threw a communication error
             // is likely faulted and cannot be reused.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             if (ProgramLogin(g_data_in, out  g_data_out, out  g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -595,14 +595,14 @@ namespace KGnLgepxBD
         }
         #endregion//Metodos List IAppServerBridge
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
             // The previous channel is aborted, not closed, because Close on a faulted channel throws.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnLgepxWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnLgepxWCF>(server, service).Channel;
         }
 
         #region KactusDiscovery
