@@ -330,9 +330,8 @@ namespace KGnLgepxBD
                 // The login data is stored before the call, so a later reconnect replays the most
                 // recent attempt even if that attempt failed.
                 g_data_in = p_data_in;
-                object[] o = (object[])p_data_in;
                 object[] out1;
-                int ret = com.ProgramLogin(o, out out1, out p_txtError);
+                int ret = com.ProgramLogin((object[])p_data_in, out out1, out p_txtError);
                 p_data_out = out1;
                 return ret;
             }
@@ -412,8 +411,7 @@ namespace KGnLgepxBD
         {
             try
             {
-                DateTime date = com.BuscarFechaServidor();
-                return date;
+                return com.BuscarFechaServidor();
             }
             catch (System.ServiceModel.FaultException s)
             {
@@ -471,9 +469,8 @@ namespace KGnLgepxBD
         {
             try
             {
-                object[] ii = (object[])pArrPrograma;
                 object[] out1;
-                com.BuscarPathProgramaArreglo(ii, pStParams, pStTipUsua, pStCodUsua, out out1);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out out1);
                 pDataOUT = out1;
             }
             catch (System.ServiceModel.FaultException s)
@@ -502,9 +499,7 @@ namespace KGnLgepxBD
         {
             try
             {
-                object[] ii = (object[])pDataIN;
-                int ret = com.GenerarRMT(ii);
-                return ret;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException s)
             {
@@ -532,8 +527,7 @@ namespace KGnLgepxBD
         {
             try
             {
-                object[] ii = (object[])pDataIN;
-                com.AsignaEmpresa(ii);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException s)
             {
@@ -561,9 +555,8 @@ namespace KGnLgepxBD
         {
             try
             {
-                object[] ii = (object[])pDataIN;
                 object[] out1;
-                int ret = com.EjecutarSQL(ii,out out1, out pStError);
+                int ret = com.EjecutarSQL((object[])pDataIN,out out1, out pStError);
                 pDataOUT = out1;
                 return ret;
             }
@@ -576,9 +569,8 @@ namespace KGnLgepxBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] ii = (object[])pDataIN;
                 object[] out1;
-                int ret = com.EjecutarSQL(ii,out out1, out pStError);
+                int ret = com.EjecutarSQL((object[])pDataIN,out out1, out pStError);
                 pDataOUT = out1;
                 return ret;
             }
